@@ -1,0 +1,7 @@
+namespace ElneTo.HierarchicalTableView
+{    
+    /// <summary>
+    /// Raised before a row collapses.
+    /// </summary>
+    public delegate void DataGridNodeCollapseStartingEventHandler(TableNode node);
+}

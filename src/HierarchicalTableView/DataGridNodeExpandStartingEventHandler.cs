@@ -1,0 +1,7 @@
+namespace ElneTo.HierarchicalTableView
+{    
+    /// <summary>
+    /// Raised before a row expands.
+    /// </summary>
+    public delegate void DataGridNodeExpandStartingEventHandler(TableNode node);
+}

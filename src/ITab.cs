@@ -1,0 +1,10 @@
+namespace ElneTo
+{    
+    /// <summary>
+    /// A tab stop.
+    /// </summary>
+    public interface ITab
+    {
+        double GetPosition();
+    }
+}
