@@ -470,11 +470,11 @@ namespace ElneTo
                 // convert these 3 points: the arrow's segment's points
                 if (ptr == PosToRect.LBottom)
                 {
-                    Convert(f, arrowSg1, Peek, arrowSg2);
+                    Convert(f, arrowSg2, Peek, arrowSg1);
                 }
                 else
                 {
-                    Convert(f, arrowSg2, Peek, arrowSg1);
+                    Convert(f, arrowSg1, Peek, arrowSg2);
                 }
             }
             else if (ptr == PosToRect.TLeft || ptr == PosToRect.BLeft)
@@ -484,7 +484,7 @@ namespace ElneTo
                 arrowSg2.Y = Peek.Y + (ptr == PosToRect.TLeft ? arrowSlide : -arrowSlide);
                 arrowSg2.X = UpperLeft.X;
                 // convert these 3 points: the arrow's segment's points
-                if (ptr == PosToRect.LBottom)
+                if (ptr == PosToRect.BLeft)
                 {
                     Convert(f, arrowSg1, Peek, arrowSg2);
                 }

@@ -25,6 +25,7 @@ namespace ElneTo
             // Captured at construction, so this must be built on the UI thread that CEF work has
             // to run on.
             dispatcher = Dispatcher.CurrentDispatcher;
+            dispatcher.ShutdownStarted += DispatcherShutdownStarted;
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace ElneTo
                     // zoom.
                     if ((((uint)CefEventFlags.ControlDown & (uint)modifiers) != 0))
                     {
-                        var ev = new ShortcutEventArg() { command = (windowsKeyCode == 107) ? ShortcutCommands.INCREASE_ZOOM : ShortcutCommands.DECREASE_ZOOM };
+                        var ev = new ShortcutEventArg() { command = (windowsKeyCode == 107) ? ShortcutCommands.ZoomIn : ShortcutCommands.ZoomOut };
                         OnShortcutPressedFired(this, ev);
                         return true;
                     }

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using ElneTo.HierarchicalDataGrid;
 using System.Windows;
 using System.Linq;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using ElneTo.HierarchicalDataGrid;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;

@@ -216,15 +216,13 @@ namespace ElneTo
 
         public void Resize(int dx, int dy)
         {
-            // This calls itself with the same arguments, so any call recurses until the stack
-            // overflows.
-            Resize(dx, dy);
+            SetSize(dx, dy);
         }
 
         public void SetSize(int dx, int dy)
         {
-            // This also calls itself, in the same way as Resize.
-            SetSize(dx, dy);
+            Width = dx;
+            Height = dy;
         }
 
         public void Destroy() { }

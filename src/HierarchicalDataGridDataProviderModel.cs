@@ -440,9 +440,6 @@ namespace ElneTo
 
                     foreach (var child in currentNode.Children.Reverse())
                     {
-                        // Each child is marked expanded before it is visited, so the walk goes
-                        // down through every level under an expanded node.
-                        child.SilentExpand();
                         stack.Push(child);
                     }
                 }

@@ -256,13 +256,13 @@ namespace ElneTo
             ControlParent.Height = contentBounds.Height;
             foreach (UIElement ctrl in ControlParent.Children)
             {
-                // This shift is relative, so each call after content changes subtracts
-                // contentBounds.Left and Top again; with bounds starting at 0,0 it is a no-op.
                 double newleft = Canvas.GetLeft(ctrl) - contentBounds.Left;
                 double newtop = Canvas.GetTop(ctrl) - contentBounds.Top;
                 Canvas.SetLeft(ctrl, newleft);
                 Canvas.SetTop(ctrl, newtop);
             }
+            // The children now start at 0,0, so a later redraw shifts them no further.
+            contentBounds.Location = new Point(0, 0);
             boundsParent.Width = ControlParent.Width + 2 * (ContentMargin + Prop.ArrowHeight);
             boundsParent.Height = ControlParent.Height + 2 * (ContentMargin + Prop.ArrowHeight);
             Canvas.SetLeft(ControlParent, ContentMargin + Prop.ArrowHeight);

@@ -27,7 +27,7 @@ namespace ElneTo.HierarchicalTableView
         /// </summary>
         private FontFamily fontFamily = new FontFamily("Segoe UI");
         private double fontSize = 12;
-        private FontStyle fontStyle = FontStyles.Normal;
+        private FontStyle fontStyle = System.Windows.FontStyles.Normal;
         private FontWeight fontWeight = FontWeights.Normal;
         private TextDecorationCollection textDecorations = new TextDecorationCollection();
 
