@@ -1,9 +1,10 @@
 // Stand-in for the Chromium browser engine (CefSharp): the WPF browser control. It renders
-// nothing; it keeps the address, history and zoom, and runs the registered request and life
-// span handlers when a page is loaded.
+// nothing; it keeps the address, history and zoom, runs the registered request and life span
+// handlers when a page is loaded, and hands key presses to the keyboard handler.
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace CefSharp.Wpf
 {
@@ -61,6 +62,29 @@ namespace CefSharp.Wpf
                 LifeSpanHandler?.OnAfterCreated(this, browser);
             }
             return true;
+        }
+
+        /// <summary>
+        /// A key press goes to the keyboard handler as the engine's raw key down; a true answer
+        /// consumes it.
+        /// </summary>
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            base.OnPreviewKeyDown(e);
+            if (KeyboardHandler == null)
+                return;
+            bool isSystemKey = e.Key == Key.System;
+            int keyCode = KeyInterop.VirtualKeyFromKey(isSystemKey ? e.SystemKey : e.Key);
+            var modifiers = CefEventFlags.None;
+            if ((Keyboard.Modifiers & ModifierKeys.Shift) != 0)
+                modifiers |= CefEventFlags.ShiftDown;
+            if ((Keyboard.Modifiers & ModifierKeys.Control) != 0)
+                modifiers |= CefEventFlags.ControlDown;
+            if ((Keyboard.Modifiers & ModifierKeys.Alt) != 0)
+                modifiers |= CefEventFlags.AltDown;
+            bool isKeyboardShortcut = false;
+            e.Handled = KeyboardHandler.OnPreKeyEvent(this, browser, KeyType.RawKeyDown, keyCode, 0, modifiers, isSystemKey, ref isKeyboardShortcut)
+                || KeyboardHandler.OnKeyEvent(this, browser, KeyType.RawKeyDown, keyCode, 0, modifiers, isSystemKey);
         }
 
         protected virtual void OnBrowserWasHidden(bool hidden)
