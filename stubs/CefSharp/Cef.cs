@@ -25,18 +25,18 @@ namespace CefSharp
         private static CefSettings settings;
         private static IBrowserProcessHandler processHandler;
 
-        public static bool IsInitialized { get; private set; }
+        private static bool isInitialized;
 
         /// <summary>
         /// Starts the engine once; a second call returns false.
         /// </summary>
         public static bool Initialize(CefSettings cefSettings, bool performDependencyCheck, IBrowserProcessHandler browserProcessHandler)
         {
-            if (IsInitialized)
+            if (isInitialized)
                 return false;
             settings = cefSettings;
             processHandler = browserProcessHandler;
-            IsInitialized = true;
+            isInitialized = true;
             processHandler?.OnContextInitialized();
             if (settings.ExternalMessagePump)
                 processHandler?.OnScheduleMessagePumpWork(0);

@@ -4,11 +4,7 @@ using System.Collections.Generic;
 
 namespace CefSharp
 {
-    public interface IWebBrowser
-    {
-        string Address { get; }
-        void Load(string url);
-    }
+    public interface IWebBrowser { }
 
     public interface IBrowser
     {
@@ -134,12 +130,8 @@ namespace CefSharp
 
     public enum WindowOpenDisposition
     {
-        Unknown,
         CurrentTab,
-        NewForegroundTab,
-        NewBackgroundTab,
-        NewPopup,
-        NewWindow
+        NewPopup
     }
 
     public interface IPopupFeatures { }

@@ -104,13 +104,12 @@ namespace CefSharp.Wpf
 
         /// <summary>
         /// The browser, its host and its only frame in one: history and navigation are kept; the
-        /// editing and printing commands have no page to act on.
+        /// editing, printing and spelling commands have no page to act on.
         /// </summary>
         private class StandInBrowser : IBrowser, IBrowserHost, IFrame
         {
             private readonly ChromiumWebBrowser owner;
             private readonly List<string> history = new List<string>();
-            private readonly HashSet<string> dictionary = new HashSet<string>();
             private int current = -1;
             private int findIdentifier;
 
@@ -160,8 +159,7 @@ namespace CefSharp.Wpf
                 Cef.Post(() => owner.FindHandler?.OnFindResult(owner, this, identifier, 0, new Structs.Rect(), 0, true));
             }
 
-            public void AddWordToDictionary(string word) => dictionary.Add(word);
-
+            public void AddWordToDictionary(string word) { }
             public void Print() { }
             public void Cut() { }
             public void Copy() { }
