@@ -188,7 +188,7 @@ namespace ElneTo
         /// <summary>
         /// Asks the host before each navigation; true from the host cancels it.
         /// </summary>
-        private class BeforeBrowseHandler : IRequestHandler
+        private class BeforeBrowseHandler : CefSharp.Handler.RequestHandler
         {
             private readonly ICEFSharpEvents events;
 
@@ -197,7 +197,7 @@ namespace ElneTo
                 this.events = events;
             }
 
-            public bool OnBeforeBrowse(IWebBrowser chromiumWebBrowser, IBrowser browser, IFrame frame, IRequest request, bool userGesture, bool isRedirect)
+            protected override bool OnBeforeBrowse(IWebBrowser chromiumWebBrowser, IBrowser browser, IFrame frame, IRequest request, bool userGesture, bool isRedirect)
             {
                 return events.OnBeforeBrowse(request.Url);
             }

@@ -759,6 +759,17 @@ namespace ElneTo
             TextEditingFinished?.Invoke(node, column, GetCellText(node, column), didAccept);
         }
 
+        /// <summary>
+        /// A template column leaves the focus on the cell: the editor's TextBox takes it once the
+        /// editing template is laid out, so typing reaches it.
+        /// </summary>
+        protected override void OnPreparingCellForEdit(DataGridPreparingCellForEditEventArgs e)
+        {
+            base.OnPreparingCellForEdit(e);
+            e.EditingElement.UpdateLayout();
+            FindVisualChild<TextBox>(e.EditingElement)?.Focus();
+        }
+
         private void Editor_TextEditingChangeRequested(object sender, TextEditingChangeRequestedEventArgs e)
         {
             if (FindNodeAndColumn((DependencyObject)sender, out var node, out _))
