@@ -254,6 +254,7 @@ namespace ElneTo
         /// </summary>
         private void CalcSegmentPoints()
         {
+            segments.Clear();
             segments.Add(new Point(UpperLeft.X + RectangleRadius, UpperLeft.Y));
             segments.Add(new Point(BottomRight.X - RectangleRadius, UpperLeft.Y));
 
@@ -366,8 +367,8 @@ namespace ElneTo
 
         /// <summary>
         /// The first outline point covered by the base, or the first segment holding the whole
-        /// base, is replaced by the three arrow points in argument order. Later covered points are
-        /// dropped.
+        /// base, is replaced by the three arrow points in argument order; that segment's end point
+        /// follows them. Later covered points are dropped.
         /// </summary>
         private void Convert(PathFigure pfg, Point arrowSg1, Point arrowSg2, Point arrowSg3)
         {
@@ -383,6 +384,9 @@ namespace ElneTo
                         AddSegment(pfg, arrowSg2);
                         AddSegment(pfg, arrowSg3);
                         arrowConverted = true;
+                        // A base inside the segment leaves the segment's end point in the outline.
+                        if (!CoveredByArrow(segments[i], arrowSg1, arrowSg3))
+                            AddSegment(pfg, segments[i]);
                     }
                 }
                 else
@@ -419,6 +423,7 @@ namespace ElneTo
         private PathFigure CreateBaloon()
         {
             var f = new PathFigure();
+            IsEmpty = true;
             var arrowSg1 = Peek;
             var arrowSg2 = Peek;
             // Length of the arrow base along the rectangle; ArrowHeight 10 gives about 7.52.
@@ -428,15 +433,16 @@ namespace ElneTo
             var ptr = GetPositionToBalloonRect(Peek);
             if (ptr == PosToRect.LTop || ptr == PosToRect.RTop)
             {
-                arrowSg1.X = Peek.X;
+                // The base starts at the peek's x, kept on the straight part of the side so that it
+                // never lies on a rounded corner, and runs toward the middle of the side.
+                arrowSg1.X = Math.Min(Math.Max(Peek.X, UpperLeft.X + RectangleRadius), BottomRight.X - RectangleRadius);
                 arrowSg1.Y = UpperLeft.Y;
-                // The base runs from the peek's x toward the middle of the side.
-                arrowSg2.X = Peek.X + (ptr == PosToRect.LTop ? arrowSlide : -arrowSlide);
+                arrowSg2.X = arrowSg1.X + (ptr == PosToRect.LTop ? arrowSlide : -arrowSlide);
                 arrowSg2.Y = UpperLeft.Y;
                 // convert these 3 points: the arrow's segment's points
                 if (ptr == PosToRect.LTop)
                 {
-                    // Walking the top edge left to right reaches the point at the peek's x first,
+                    // Walking the top edge left to right reaches the base's first point first,
                     // so it is passed first.
                     Convert(f, arrowSg1, Peek, arrowSg2);
                 }
@@ -447,9 +453,9 @@ namespace ElneTo
             }
             else if (ptr == PosToRect.TRight || ptr == PosToRect.BRight)
             {
-                arrowSg1.Y = Peek.Y;
+                arrowSg1.Y = Math.Min(Math.Max(Peek.Y, UpperLeft.Y + RectangleRadius), BottomRight.Y - RectangleRadius);
                 arrowSg1.X = BottomRight.X;
-                arrowSg2.Y = Peek.Y + (ptr == PosToRect.TRight ? arrowSlide : -arrowSlide);
+                arrowSg2.Y = arrowSg1.Y + (ptr == PosToRect.TRight ? arrowSlide : -arrowSlide);
                 arrowSg2.X = BottomRight.X;
                 // convert these 3 points: the arrow's segment's points
                 if (ptr == PosToRect.TRight)
@@ -463,9 +469,9 @@ namespace ElneTo
             }
             else if (ptr == PosToRect.LBottom || ptr == PosToRect.RBottom)
             {
-                arrowSg1.X = Peek.X;
+                arrowSg1.X = Math.Min(Math.Max(Peek.X, UpperLeft.X + RectangleRadius), BottomRight.X - RectangleRadius);
                 arrowSg1.Y = BottomRight.Y;
-                arrowSg2.X = Peek.X + (ptr == PosToRect.LBottom ? arrowSlide : -arrowSlide);
+                arrowSg2.X = arrowSg1.X + (ptr == PosToRect.LBottom ? arrowSlide : -arrowSlide);
                 arrowSg2.Y = BottomRight.Y;
                 // convert these 3 points: the arrow's segment's points
                 if (ptr == PosToRect.LBottom)
@@ -479,9 +485,9 @@ namespace ElneTo
             }
             else if (ptr == PosToRect.TLeft || ptr == PosToRect.BLeft)
             {
-                arrowSg1.Y = Peek.Y;
+                arrowSg1.Y = Math.Min(Math.Max(Peek.Y, UpperLeft.Y + RectangleRadius), BottomRight.Y - RectangleRadius);
                 arrowSg1.X = UpperLeft.X;
-                arrowSg2.Y = Peek.Y + (ptr == PosToRect.TLeft ? arrowSlide : -arrowSlide);
+                arrowSg2.Y = arrowSg1.Y + (ptr == PosToRect.TLeft ? arrowSlide : -arrowSlide);
                 arrowSg2.X = UpperLeft.X;
                 // convert these 3 points: the arrow's segment's points
                 if (ptr == PosToRect.BLeft)

@@ -64,7 +64,7 @@ namespace ElneTo
             if (textBox.IsLoaded)
             {
                 var textEditingChangeRequestedEventArgs = new HierarchicalTableView.TextEditingChangeRequestedEventArgs(LastString, textBox.Text);
-                OnTextEditingChangeRequested(this, textEditingChangeRequestedEventArgs);
+                OnTextEditingChangeRequested?.Invoke(this, textEditingChangeRequestedEventArgs);
                 if (textEditingChangeRequestedEventArgs.CancelEdit)
                 {
                     // Restoring the text raises TextChanged again, and that nested pass may clear
@@ -81,7 +81,7 @@ namespace ElneTo
                 {
                     LastString = textBox.Text;
                     var args = new HierarchicalTableView.TextEditingEndRequestedEventArgs(textBox.Text);
-                    OnTextEditingEndRequested(this, args);
+                    OnTextEditingEndRequested?.Invoke(this, args);
 
                     // An accepted change keeps its text even if the end request reports an error.
                     // That error stays until the next change, with no timer.

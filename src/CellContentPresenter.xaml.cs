@@ -63,7 +63,7 @@ namespace ElneTo
                 if (e.ClickCount == 2)
                 {
                     wasDoubleClick = true;
-                    OnTextDoubleClicked(this, args);
+                    OnTextDoubleClicked?.Invoke(this, args);
                 }
                 else
                 {
@@ -88,7 +88,7 @@ namespace ElneTo
                 var args = new HierarchicalTableView.TextClickedEventArgs(textBlock.Text);
                 if (!wasDoubleClick)
                 {
-                    OnTextClicked(this, args);
+                    OnTextClicked?.Invoke(this, args);
                 }
                 // Cleared after every release so the next click starts fresh.
                 wasDoubleClick = false;
@@ -109,7 +109,7 @@ namespace ElneTo
                     if (e.ClickCount == 2)
                     {
                         wasDoubleClick = true;
-                        OnIconDoubleClicked(this, args);
+                        OnIconDoubleClicked?.Invoke(this, args);
                     }
                     else
                     {
@@ -131,7 +131,7 @@ namespace ElneTo
                     var args = new HierarchicalTableView.IconClickedEventArgs(i);
                     if (!wasDoubleClick)
                     {
-                        OnIconClicked(this, args);
+                        OnIconClicked?.Invoke(this, args);
                     }
                     else
                     {
@@ -173,7 +173,7 @@ namespace ElneTo
 
             var args = new HierarchicalTableView.ToolTipRequestedEventArgs();
             args.IsCellTextTruncated = IsTextTruncated;
-            OnToolTipRequested(this, args);
+            OnToolTipRequested?.Invoke(this, args);
             // Marking the event handled cancels the tooltip unless the host reports it updated it.
             e.Handled = !args.ToolTipUpdated;
         }

@@ -234,19 +234,19 @@ namespace ElneTo
             }
             else if(e.PropertyName == "UIExpandBegin")
             {
-                this.UIInteraction_NodeExpandStarting(sender as TableNode);
+                this.UIInteraction_NodeExpandStarting?.Invoke(sender as TableNode);
             }
             else if (e.PropertyName == "UIExpandFinished")
             {
-                this.UIInteraction_NodeExpandFinished(sender as TableNode);
+                this.UIInteraction_NodeExpandFinished?.Invoke(sender as TableNode);
             }
             else if (e.PropertyName == "UICollapseBegin")
             {
-                this.UIInteraction_NodeCollapseStarting(sender as TableNode);
+                this.UIInteraction_NodeCollapseStarting?.Invoke(sender as TableNode);
             }
             else if (e.PropertyName == "UICollapseFinished")
             {
-                this.UIInteraction_NodeCollapseFinished(sender as TableNode);
+                this.UIInteraction_NodeCollapseFinished?.Invoke(sender as TableNode);
             }
         }
 

@@ -18,7 +18,7 @@ namespace ElneTo
         {
             // Alpha 255 makes the colour opaque. The byte casts keep only the low 8 bits, so 256
             // becomes 0 and -1 becomes 255.
-            Foreground = new SolidColorBrush(Color.FromArgb(255, (byte)red, (byte)green, (byte)blue));
+            Background = new SolidColorBrush(Color.FromArgb(255, (byte)red, (byte)green, (byte)blue));
         }
     }
 }

@@ -279,8 +279,9 @@ namespace ElneTo
             if (BorderPoints.Count == 0) return;
 
             // The browser height changes at once rather than animating, so the content reaches its
-            // final size before the frame finishes growing.
-            browser.Height += VerticalGrowth;
+            // final size before the frame finishes growing. Like Sb_Completed, it grows from the
+            // stored rect, so a second extension does not add up.
+            browser.Height = ContentRect.Height + VerticalGrowth;
 
             var sb = new Storyboard();
 
@@ -360,7 +361,8 @@ namespace ElneTo
                 Keyboard.IsKeyDown(Key.RightCtrl);
             arg.shiftKey = Keyboard.IsKeyDown(Key.LeftShift) ||
                 Keyboard.IsKeyDown(Key.RightShift);
-            arg.altKey = Keyboard.IsKeyDown(Key.LeftAlt);
+            arg.altKey = Keyboard.IsKeyDown(Key.LeftAlt) ||
+                Keyboard.IsKeyDown(Key.RightAlt);
             arg.timestamp = e.Timestamp;
             // The position is taken relative to the root of the popup's own window, not the
             // screen.

@@ -18,8 +18,9 @@ namespace ElneTo
 
         public static int GetDPIFromPoint(Point p)
         {
-            // A 1x1 rectangle at the point selects the monitor that holds that pixel.
-            Int32Rect rect = new Int32Rect((int)p.X, (int)p.Y, 1, 1);
+            // A 1x1 rectangle at the point selects the monitor that holds that pixel. The native
+            // RECT reads the last two fields as right and bottom, not width and height.
+            Int32Rect rect = new Int32Rect((int)p.X, (int)p.Y, (int)p.X + 1, (int)p.Y + 1);
             // With DEFAULTTONEAREST, a point outside every monitor still maps to the closest one.
             IntPtr hm = MonitorFromRect(ref rect, MONITOR_DEFAULTTONEAREST);
             // 96 is the fallback kept if GetDpiForMonitor fails; only the X value is returned, for

@@ -89,7 +89,7 @@ namespace ElneTo
             arg.middle = e.MiddleButton == MouseButtonState.Pressed;
             arg.ctrlKey = Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl);
             arg.shiftKey = Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift);
-            arg.altKey = Keyboard.IsKeyDown(Key.LeftAlt);
+            arg.altKey = Keyboard.IsKeyDown(Key.LeftAlt) || Keyboard.IsKeyDown(Key.RightAlt);
             arg.timestamp = e.Timestamp;
             arg.x = e.GetPosition(null).X;
             arg.y = e.GetPosition(null).Y;
@@ -208,7 +208,7 @@ namespace ElneTo
                 balloonShadow.Opacity = 0.5;
                 // The shadow is the same path shifted 6 units right and down, so the canvas is
                 // grown by 6 below to keep it from being clipped.
-                balloonShadow.LayoutTransform = new MatrixTransform(1, 0, 0, 1, 6, 6);
+                balloonShadow.RenderTransform = new MatrixTransform(1, 0, 0, 1, 6, 6);
             }
             ControlParent.Background = Brushes.Transparent;
             MyPopup.Focusable = false;
