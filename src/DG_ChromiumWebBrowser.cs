@@ -199,8 +199,7 @@ namespace ElneTo
             int ret = 0;
             if (value is ExpandoObject)
             {
-                dynamic value_ = (ExpandoObject)value;
-                ret = ((IDictionary<string, object>)value_).Count;
+                ret = ((IDictionary<string, object>)value).Count;
             }
             else if (value is Dictionary<string, object>)
             {
@@ -217,12 +216,12 @@ namespace ElneTo
             string ret = "";
             if (value is ExpandoObject)
             {
-                dynamic value_ = (ExpandoObject)value;
+                var expando = (IDictionary<string, object>)value;
                 // Keys are listed in the ExpandoObject's insertion order; out of range gives an
                 // empty string.
-                if (index < ((IDictionary<string, object>)value_).Count)
+                if (index < expando.Count)
                 {
-                    ret = ((IDictionary<string, object>)value_).Keys.ToList()[index];
+                    ret = expando.Keys.ToList()[index];
                 }
             }
             else if (value is Dictionary<string, object>)
@@ -243,17 +242,14 @@ namespace ElneTo
             JSValue ret = new JSValue();
             if (value is ExpandoObject)
             {
-                dynamic value_ = (ExpandoObject)value;
-                object tempValue = new object();
-                if (((IDictionary<string, object>)value_).TryGetValue(key, out tempValue))
+                if (((IDictionary<string, object>)value).TryGetValue(key, out object tempValue))
                 {
                     ret = new JSValue(tempValue);
                 }
             }
             else if (value is Dictionary<string, object>)
             {
-                object tempValue = new object();
-                if (((Dictionary<string, object>)value).TryGetValue(key, out tempValue))
+                if (((Dictionary<string, object>)value).TryGetValue(key, out object tempValue))
                 {
                     ret = new JSValue(tempValue);
                 }
@@ -308,8 +304,7 @@ namespace ElneTo
         {
             if (value is ExpandoObject)
             {
-                dynamic valueObj = (ExpandoObject)value;
-                ((ICollection<KeyValuePair<string, object>>)valueObj).Add(new KeyValuePair<string, object>(key, item.GetValue()));
+                ((ICollection<KeyValuePair<string, object>>)value).Add(new KeyValuePair<string, object>(key, item.GetValue()));
                 return;
             }
             if (value is Dictionary<string, object>)
