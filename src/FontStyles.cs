@@ -119,8 +119,8 @@ namespace ElneTo
             txt = iTxt.GetText();
             font = new Font(iTxt.GetFont());
             int r, g, b, a;
-            iTxt.GetColor(out b, out g, out r, out a);
-            txtColor = Utility.SetTextColor(b, g, r, a);
+            iTxt.GetColor(out r, out g, out b, out a);
+            txtColor = Utility.SetTextColor(r, g, b, a);
         }
 
         public string GetText()
@@ -244,8 +244,8 @@ namespace ElneTo
             Superscript = iExtFontStyles.IsSuperscript();
             Protected = iExtFontStyles.IsProtected();
             int r, g, b, a;
-            iExtFontStyles.GetColor(out b, out g, out r, out a);
-            TxtColor = Utility.SetTextColor(b, g, r, a);
+            iExtFontStyles.GetColor(out r, out g, out b, out a);
+            TxtColor = Utility.SetTextColor(r, g, b, a);
         }
 
         public IFont GetFont()
