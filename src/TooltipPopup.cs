@@ -75,13 +75,13 @@ namespace ElneTo
 
             Visibility = Visibility.Collapsed;
 
-            PopupBase.Opened += new EventHandler(MyPopup_Opened);
-            PopupBase.Closed += new EventHandler(MyPopup_Closed);
-            PopupBase.MouseEnter += new System.Windows.Input.MouseEventHandler(PopupBase_MouseEnter);
-            PopupBase.PreviewMouseDown += new MouseButtonEventHandler(MyPopup_PreviewMouseDown);
-            PopupBase.PreviewMouseUp += new MouseButtonEventHandler(MyPopup_PreviewMouseUp);
-            PopupBase.PreviewMouseMove += new System.Windows.Input.MouseEventHandler(MyPopup_PreviewMouseMove);
-            PopupBase.MouseLeave += new System.Windows.Input.MouseEventHandler(MyPopup_MouseLeave);
+            PopupBase.Opened += PopupBase_Opened;
+            PopupBase.Closed += PopupBase_Closed;
+            PopupBase.MouseEnter += PopupBase_MouseEnter;
+            PopupBase.PreviewMouseDown += PopupBase_PreviewMouseDown;
+            PopupBase.PreviewMouseUp += PopupBase_PreviewMouseUp;
+            PopupBase.PreviewMouseMove += PopupBase_PreviewMouseMove;
+            PopupBase.MouseLeave += PopupBase_MouseLeave;
         }
 
         private void PopupBase_MouseEnter(object sender, MouseEventArgs e)
@@ -343,16 +343,16 @@ namespace ElneTo
             sb.Begin();
         }
 
-        private void FillMouseEvenArg(WPFMouseEventArg arg, MouseButtonEventArgs e)
+        private void FillMouseEventArg(WPFMouseEventArg arg, MouseButtonEventArgs e)
         {
-            FillMouseEvenArg(arg, e as MouseEventArgs);
+            FillMouseEventArg(arg, e as MouseEventArgs);
 
             // A double click is reported only for the second press. A ClickCount of 3 reports
             // false.
             arg.doubleclick = (e.ClickCount == 2);
         }
 
-        private void FillMouseEvenArg(WPFMouseEventArg arg, MouseEventArgs e)
+        private void FillMouseEventArg(WPFMouseEventArg arg, MouseEventArgs e)
         {
             arg.left = (e.LeftButton == MouseButtonState.Pressed);
             arg.right = (e.RightButton == MouseButtonState.Pressed);
@@ -370,49 +370,49 @@ namespace ElneTo
             arg.y = e.GetPosition(null).Y;
         }
 
-        private void MyPopup_PreviewMouseMove(object sender, MouseEventArgs e)
+        private void PopupBase_PreviewMouseMove(object sender, MouseEventArgs e)
         {
             var action = new Action<WPFMouseEventArg>((param) => WPFPopupOnMouseMove(this, param));
 
             var args = new WPFMouseEventArg();
-            FillMouseEvenArg(args, e);
+            FillMouseEventArg(args, e);
 
             // Invoke runs the handler synchronously on the control's dispatcher before this mouse
             // handler returns.
             Dispatcher.Invoke(action, args);
         }
 
-        private void MyPopup_MouseLeave(object sender, MouseEventArgs e)
+        private void PopupBase_MouseLeave(object sender, MouseEventArgs e)
         {
             var action = new Action<WPFMouseEventArg>((param) => WPFPopupOnMouseLeave(this, param));
 
             var args = new WPFMouseEventArg();
-            FillMouseEvenArg(args, e);
+            FillMouseEventArg(args, e);
 
             Dispatcher.Invoke(action, args);
         }
 
-        private void MyPopup_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        private void PopupBase_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             var action = new Action<WPFMouseEventArg>((param) => WPFPopupOnMouseClick(this, param));
 
             var args = new WPFMouseEventArg();
-            FillMouseEvenArg(args, e);
+            FillMouseEventArg(args, e);
 
             Dispatcher.Invoke(action, args);
         }
 
-        private void MyPopup_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        private void PopupBase_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
             var action = new Action<WPFMouseEventArg>((param) => WPFPopupOnMouseUp(this, param));
 
             var args = new WPFMouseEventArg();
-            FillMouseEvenArg(args, e);
+            FillMouseEventArg(args, e);
 
             Dispatcher.Invoke(action, args);
         }
 
-        private void MyPopup_Opened(object sender, EventArgs e)
+        private void PopupBase_Opened(object sender, EventArgs e)
         {
             if (sender != PopupBase)
                 return;
@@ -503,7 +503,7 @@ namespace ElneTo
             WPFPopupAnimationCompleted(this, 0);
         }
 
-        private void MyPopup_Closed(object sender, EventArgs e)
+        private void PopupBase_Closed(object sender, EventArgs e)
         {
             WPFPopupClosed(this, 0);
         }

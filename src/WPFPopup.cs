@@ -77,12 +77,12 @@ namespace ElneTo
             Prop = new BalloonProperties();
         }
 
-        private void FillMouseEvenArg(WPFMouseEventArg arg, MouseButtonEventArgs e)
+        private void FillMouseEventArg(WPFMouseEventArg arg, MouseButtonEventArgs e)
         {
-            FillMouseEvenArg(arg, e as MouseEventArgs);
+            FillMouseEventArg(arg, e as MouseEventArgs);
             arg.doubleclick = (e.ClickCount == 2);
         }
-        private void FillMouseEvenArg(WPFMouseEventArg arg, MouseEventArgs e)
+        private void FillMouseEventArg(WPFMouseEventArg arg, MouseEventArgs e)
         {
             arg.left = e.LeftButton == MouseButtonState.Pressed;
             arg.right = e.RightButton == MouseButtonState.Pressed;
@@ -99,7 +99,7 @@ namespace ElneTo
         void MyPopup_PreviewMouseMove(object sender, MouseEventArgs e)
         {
             WPFMouseEventArg arg = new WPFMouseEventArg();
-            FillMouseEvenArg(arg, e);
+            FillMouseEventArg(arg, e);
             Dispatcher.Invoke((Action<WPFMouseEventArg>)(param => {
                 WPFPopupOnMouseMove(this, param);
             }), arg);
@@ -108,7 +108,7 @@ namespace ElneTo
         void MyPopup_MouseLeave(object sender, MouseEventArgs e)
         {
             WPFMouseEventArg arg = new WPFMouseEventArg();
-            FillMouseEvenArg(arg, e);
+            FillMouseEventArg(arg, e);
             Dispatcher.Invoke((Action<WPFMouseEventArg>)(param => {
                 WPFPopupOnMouseLeave(this, param);
             }), arg);
@@ -116,7 +116,7 @@ namespace ElneTo
         void MyPopup_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             WPFMouseEventArg arg = new WPFMouseEventArg();
-            FillMouseEvenArg(arg, e);
+            FillMouseEventArg(arg, e);
             Dispatcher.Invoke((Action<WPFMouseEventArg>)(param => {
                 WPFPopupOnMouseClick(this, param);
             }), arg);
@@ -125,7 +125,7 @@ namespace ElneTo
         void MyPopup_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
             WPFMouseEventArg arg = new WPFMouseEventArg();
-            FillMouseEvenArg(arg, e);
+            FillMouseEventArg(arg, e);
             Dispatcher.Invoke((Action<WPFMouseEventArg>)(param => {
                 WPFPopupOnMouseUp(this, param);
             }), arg);
