@@ -307,12 +307,8 @@ namespace ElneTo
                 // incr picks the sweep direction so the points continue the clockwise order of the
                 // outline.
                 var a = incr ? ka * i : ka * (segm - i);
-                var cos = Math.Cos(a);
-                var cosPart = sgx * RectangleRadius * cos;
-                var x = c.X + cosPart;
-                var sin = Math.Sin(a);
-                var sinPart = sgy * RectangleRadius * sin;
-                var y = c.Y + sinPart;
+                var x = c.X + sgx * RectangleRadius * Math.Cos(a);
+                var y = c.Y + sgy * RectangleRadius * Math.Sin(a);
                 segments.Add(new Point(x, y));
             }
         }

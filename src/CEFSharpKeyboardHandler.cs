@@ -40,7 +40,7 @@ namespace ElneTo
                 {
                     // Tests only the Control bit, so extra modifiers such as Shift still trigger
                     // zoom.
-                    if ((((uint)CefEventFlags.ControlDown & (uint)modifiers) != 0))
+                    if ((modifiers & CefEventFlags.ControlDown) != 0)
                     {
                         var ev = new ShortcutEventArg() { command = (windowsKeyCode == 107) ? ShortcutCommands.ZoomIn : ShortcutCommands.ZoomOut };
                         OnShortcutPressedFired(this, ev);

@@ -100,10 +100,9 @@ namespace ElneTo
         {
             if (sender is System.Windows.Controls.Image image)
             {
-                var tag = image.Tag;
                 // Images whose Tag is not an int are ignored. The int is the value passed to the
                 // host.
-                if (tag is int i)
+                if (image.Tag is int i)
                 {
                     var args = new HierarchicalTableView.IconClickedEventArgs(i);
                     if (e.ClickCount == 2)
@@ -125,8 +124,7 @@ namespace ElneTo
         {
             if (sender is System.Windows.Controls.Image image)
             {
-                var tag = image.Tag;
-                if (tag is int i)
+                if (image.Tag is int i)
                 {
                     var args = new HierarchicalTableView.IconClickedEventArgs(i);
                     if (!wasDoubleClick)
@@ -169,10 +167,8 @@ namespace ElneTo
             // The text counts as truncated if the wrapped text is taller than the block, or if its
             // narrowest possible layout is wider than the block. For example, a block 16 high
             // where the text wraps to 32, or a word needing 95 in a block 80 wide.
-            var IsTextTruncated = formattedText.Height > textBlock.ActualHeight || formattedText.MinWidth > formattedText.MaxTextWidth;
-
             var args = new HierarchicalTableView.ToolTipRequestedEventArgs();
-            args.IsCellTextTruncated = IsTextTruncated;
+            args.IsCellTextTruncated = formattedText.Height > textBlock.ActualHeight || formattedText.MinWidth > formattedText.MaxTextWidth;
             OnToolTipRequested?.Invoke(this, args);
             // Marking the event handled cancels the tooltip unless the host reports it updated it.
             e.Handled = !args.ToolTipUpdated;
@@ -210,7 +206,7 @@ namespace ElneTo
                 // One rectangle per item, in Items order, sized by each container's RenderSize.
                 foreach (var item in imageBlock.Items)
                 {
-                    System.Windows.UIElement uie = (System.Windows.UIElement)imageBlock.ItemContainerGenerator.ContainerFromItem(item);
+                    var uie = (UIElement)imageBlock.ItemContainerGenerator.ContainerFromItem(item);
                     var blockRect = uie.TransformToAncestor(dataGrid).TransformBounds(new Rect(new System.Windows.Point(0, 0), new System.Windows.Point(uie.RenderSize.Width, uie.RenderSize.Height)));
                     iconRects.Add(blockRect);
                 }

@@ -321,7 +321,7 @@ namespace ElneTo
                         // right after the parent when it becomes the first child. For example, if
                         // the parent sits at row 4 and the previous sibling is at row 5 with three
                         // visible descendants, the new child lands at row 9.
-                        TableNode previousSibling = e.NewStartingIndex > 0 ? (TableNode)((ObservableCollection<TableNode>)sender)[e.NewStartingIndex - 1] : newChild.Parent;
+                        TableNode previousSibling = e.NewStartingIndex > 0 ? ((ObservableCollection<TableNode>)sender)[e.NewStartingIndex - 1] : newChild.Parent;
                         int newStartingIndex = FlatModel.IndexOf(previousSibling); //the parent node is always expanded and has to be included in the FlatModel
                         // When the reference node isn't in FlatModel, IndexOf returns -1 and the
                         // insert falls back to row 0.

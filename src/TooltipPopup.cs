@@ -481,18 +481,16 @@ namespace ElneTo
 
                     if (!(segment is LineSegment || segment is ArcSegment)) continue;
 
-                    if (segment is ArcSegment)
+                    if (segment is ArcSegment arc)
                     {
-                        ArcSegment arc = (ArcSegment)segment;
                         var tempPoint = arc.Point;
                         // Only Y moves; X stays as drawn. The value comes from the original
                         // BorderPoints position, so repeating the step gives the same result.
                         tempPoint.Y = oriPoint.Position.Y + VerticalGrowth;
                         arc.Point = tempPoint;
                     }
-                    else if (segment is LineSegment)
+                    else if (segment is LineSegment line)
                     {
-                        LineSegment line = (LineSegment)segment;
                         var tempPoint = line.Point;
                         tempPoint.Y = oriPoint.Position.Y + VerticalGrowth;
                         line.Point = tempPoint;

@@ -442,9 +442,9 @@ namespace ElneTo
             labels.Clear();
             foreach (UIElement ctrl in ControlParent.Children)
             {
-                if (ctrl is PopupLabel)
+                if (ctrl is PopupLabel label)
                 {
-                    labels.Add((PopupLabel)ctrl);
+                    labels.Add(label);
                 }
             }
         }
@@ -462,9 +462,9 @@ namespace ElneTo
             rTextBoxes.Clear();
             foreach (UIElement ctrl in ControlParent.Children)
             {
-                if (ctrl is RTextBox)
+                if (ctrl is RTextBox rTextBox)
                 {
-                    rTextBoxes.Add((RTextBox)ctrl);
+                    rTextBoxes.Add(rTextBox);
                 }
             }
         }
