@@ -305,7 +305,7 @@ namespace ElneTo
             }
         }
 
-        #region NODE OBERSERVER RELATED METHODS
+        #region NODE OBSERVER RELATED METHODS
         private void OnNodeChildrenCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             if (e.Action == NotifyCollectionChangedAction.Add)

@@ -65,7 +65,7 @@ namespace ElneTo
         private Rect _tooltipRect;
         private Rect _contentRect;
 
-        private double dpiScale = 1.0f;
+        private double dpiScale = 1.0;
 
         private CEFSharpBrowser browser = null;
 

@@ -3,5 +3,5 @@ namespace ElneTo.HierarchicalTableView
     /// <summary>
     /// Gives the clicked row and column.
     /// </summary>
-    public delegate void ClickedEventHandler(TableNode node, DataGridBoundTemplateColumn column, ClickedEventArgs _args);
+    public delegate void ClickedEventHandler(TableNode node, DataGridBoundTemplateColumn column, ClickedEventArgs args);
 }
