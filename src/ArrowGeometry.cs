@@ -136,7 +136,7 @@ namespace ElneTo
 
             var pg = new PathGeometry()
             {
-                Figures = { CreateBaloon() }
+                Figures = { CreateBalloon() }
             };
             return pg;
         }
@@ -416,7 +416,7 @@ namespace ElneTo
             pfg.Segments.Add(new LineSegment(pfg.StartPoint, true));
         }
 
-        private PathFigure CreateBaloon()
+        private PathFigure CreateBalloon()
         {
             var f = new PathFigure();
             IsEmpty = true;
